@@ -1,0 +1,28 @@
+using AuroraCellTracker.RenreMex;
+using Xunit;
+
+namespace AuroraCellTracker.Tests {
+    public class BinaryTypeStructLormevoTests {
+        static string RoundTrip(string id) {
+            var sent = new BinaryTypeStructLormevo();
+            sent.InitializeBinaryTypeStructExampleStruct();
+            sent.SetString(id);
+            var received = new BinaryTypeStructLormevo();
+            received.SelfStructFromByte(sent.StCellStructToByte());
+            return received.ToString();
+        }
+
+        [Fact]
+        public void RecordRules() {
+            Assert.Equal("LOT01CELL", RoundTrip("LOT01CELL"));
+            Assert.Equal("LOT01CELL1", RoundTrip("LOT01CELL1XYZ"));
+
+            var record = new BinaryTypeStructLormevo();
+            record.InitializeBinaryTypeStructExampleStruct();
+            record.SetString("KEEP");
+            Assert.Null(record.ByteToStCellStruct(new byte[10]));
+            record.SelfStructFromByte(new byte[10]);
+            Assert.Equal("KEEP", record.ToString());
+        }
+    }
+}
