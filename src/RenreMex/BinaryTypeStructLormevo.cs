@@ -69,9 +69,7 @@ namespace AuroraCellTracker.RenreMex {
                     }
 
                     if(Marshal.SizeOf(this) == size) {
-                        // This copies the record into the pointer, not from it; the returned value
-                        // is the boxed current record.
-                        Marshal.StructureToPtr(this, p, false);
+                        this = (BinaryTypeStructLormevo)Marshal.PtrToStructure(p, typeof(BinaryTypeStructLormevo));
                         return this;
                     }
                 }
