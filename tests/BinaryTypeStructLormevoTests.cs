@@ -19,10 +19,14 @@ namespace AuroraCellTracker.Tests {
 
             var record = new BinaryTypeStructLormevo();
             record.InitializeBinaryTypeStructExampleStruct();
+            record.SetString("LOT01CELL1");
             record.SetString("KEEP");
             Assert.Null(record.ByteToStCellStruct(new byte[10]));
             record.SelfStructFromByte(new byte[10]);
             Assert.Equal("KEEP", record.ToString());
+            var copy = new BinaryTypeStructLormevo();
+            copy.SelfStructFromByte(record.StCellStructToByte());
+            Assert.True(copy.Equals(record));
         }
     }
 }

@@ -116,11 +116,10 @@ namespace AuroraCellTracker.RenreMex {
 
         public override bool Equals(object obj) {
             try {
-                // Hash codes include array references, so records with equal contents but
-                // different arrays compare unequal.
+                // Hash codes and contents are compared.
                 if(this.GetHashCode() == obj.GetHashCode()) {
                     BinaryTypeStructLormevo objCompare = (BinaryTypeStructLormevo)obj;
-                    if(objCompare.Char_CellID == this.Char_CellID &&
+                    if(this.Char_CellID.SequenceEqual(objCompare.Char_CellID) &&
                        this.byteTest.SequenceEqual(objCompare.byteTest) &&
                        this.uintTest.SequenceEqual(objCompare.uintTest) &&
                        this.intCount == objCompare.intCount)
@@ -136,7 +135,7 @@ namespace AuroraCellTracker.RenreMex {
 
 
         public override int GetHashCode() {
-            return (this.Char_CellID.GetHashCode() + this.intCount.GetHashCode() + this.byteTest.GetHashCode() + this.uintTest.GetHashCode());
+            return (this.ToString().GetHashCode() + this.intCount.GetHashCode());
         }
 
         public void SetString(string strCellID) {
@@ -144,7 +143,8 @@ namespace AuroraCellTracker.RenreMex {
                 if(strCellID.Length > 0) {
                     var arr = System.Text.Encoding.UTF8.GetBytes(strCellID);
                     // Bytes are widened to chars one by one, and IDs longer than 10 bytes are cut
-                    // off; positions beyond the copied bytes keep old content.
+                    // off; the rest is cleared.
+                    Array.Clear(this.Char_CellID, 0, this.Char_CellID.Length);
                     Array.Copy(arr, this.Char_CellID, Math.Min(arr.Length, 10));
                 }
             }
