@@ -5,7 +5,7 @@ namespace AuroraCellTracker.Tests {
     public class BinaryTypeStructLormevoTests {
         static string RoundTrip(string id) {
             var sent = new BinaryTypeStructLormevo();
-            sent.InitializeBinaryTypeStructExampleStruct();
+            sent.InitializeBinaryTypeStructLormevo();
             sent.SetString(id);
             var received = new BinaryTypeStructLormevo();
             received.SelfStructFromByte(sent.StCellStructToByte());
@@ -18,7 +18,7 @@ namespace AuroraCellTracker.Tests {
             Assert.Equal("LOT01CELL1", RoundTrip("LOT01CELL1XYZ"));
 
             var record = new BinaryTypeStructLormevo();
-            record.InitializeBinaryTypeStructExampleStruct();
+            record.InitializeBinaryTypeStructLormevo();
             record.SetString("LOT01CELL1");
             record.SetString("KEEP");
             Assert.Null(record.ByteToStCellStruct(new byte[10]));

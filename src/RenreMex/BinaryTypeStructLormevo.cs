@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 namespace AuroraCellTracker.RenreMex {
     /// <summary>
     /// Fixed-size cell record whose layout matches a native buffer; the arrays stay null until
-    /// sized by unmarshalling, so call InitializeBinaryTypeStructExampleStruct before use.
+    /// sized by unmarshalling, so call InitializeBinaryTypeStructLormevo before use.
     /// </summary>
     internal struct BinaryTypeStructLormevo {
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
@@ -19,7 +19,7 @@ namespace AuroraCellTracker.RenreMex {
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
         public UInt32[] uintTest;
 
-        public void InitializeBinaryTypeStructExampleStruct() {
+        public void InitializeBinaryTypeStructLormevo() {
             if (null == Char_CellID) {
                 // An all-zero buffer of the marshalled size yields arrays of exactly 10, 170 and 4
                 // elements.
@@ -58,14 +58,14 @@ namespace AuroraCellTracker.RenreMex {
             return null;
         }
 
-        public object IntptrToBinaryTypeStructExample(IntPtr p, int nbyteSize) {
+        public object IntptrToBinaryTypeStructLormevo(IntPtr p, int nbyteSize) {
 
             try {
                 int size = Marshal.SizeOf(typeof(BinaryTypeStructLormevo));
                 // 크기 같아야함!
                 if(nbyteSize == size) {
                     if(Marshal.SizeOf(this) != size) {
-                        InitializeBinaryTypeStructExampleStruct();
+                        InitializeBinaryTypeStructLormevo();
                     }
 
                     if(Marshal.SizeOf(this) == size) {
@@ -75,7 +75,7 @@ namespace AuroraCellTracker.RenreMex {
                 }
             }
             catch(Exception ex) {
-                Trace.WriteLine("Error[" + ex.Message + "] in IntptrToBinaryTypeStructExample");
+                Trace.WriteLine("Error[" + ex.Message + "] in IntptrToBinaryTypeStructLormevo");
             }
 
             return null;

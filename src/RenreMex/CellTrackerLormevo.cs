@@ -95,7 +95,7 @@ namespace AuroraCellTracker.RenreMex {
 
         void OnReceive(IntPtr p, int nbyteSize) {
             var record = new BinaryTypeStructLormevo();
-            record.IntptrToBinaryTypeStructExample(p, nbyteSize);
+            record.IntptrToBinaryTypeStructLormevo(p, nbyteSize);
             SetCellInfo(record);
         }
 
